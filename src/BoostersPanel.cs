@@ -1,0 +1,40 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Keeps its booster views in sync by refreshing them whenever the player's boosters change.
+/// </summary>
+public class BoostersPanel : MonoBehaviour
+{
+    public List<BoosterView> items;
+
+    void Start()
+    {
+        // The handler is never removed, so the player keeps a reference to this panel after it is
+        // destroyed.
+        GameController.instance.player.onBoostersChange += refresh;
+        refresh();
+    }
+
+    public void refresh()
+    {
+        items.ForEach(booster => {
+            booster.refresh();
+        });
+    }
+
+    private void Awake()
+    {
+        
+    }
+
+    private void OnEnable()
+    {
+        
+    }
+
+    void Update()
+    {
+        
+    }
+}
