@@ -19,14 +19,14 @@ public class BoosterStoreDialog : MonoBehaviour
     private void Awake()
     {
         // With no story active, the theme background comes from the last story the player opened;
-        // if neither resolves, the default sprite stays.
+        // if neither resolves or the story has no theme texture, the default sprite stays.
         FStoryModel fStoryModel = GameController.instance.fStoryModel;
         if (fStoryModel == null || string.IsNullOrEmpty(fStoryModel.id))
         {
             fStoryModel = GameResourses.instance.getFStoryModelById(GameController.instance.player.getLastOpenedStoryId());
         }
 
-        if (fStoryModel != null)
+        if (fStoryModel != null && fStoryModel.themeBackTexture != null)
         {
             backImage.sprite = Sprite.Create(fStoryModel.themeBackTexture, new Rect(0, 0, fStoryModel.themeBackTexture.width, fStoryModel.themeBackTexture.height), new Vector2(0.5f, 0.5f), 100.0f);
 
@@ -63,7 +63,7 @@ public class BoosterStoreDialog : MonoBehaviour
         int price = GameResourses.instance.getBoosterPrice(boostType);
         if (GameController.instance.checkCoins(price))
         {
-            GameController.instance.buyBooster(boostType, price);
+            GameController.instance.buyBooster(boostType, price, 1);
             callback?.Invoke();
 
             // Booster counts are shown in several places at once, and each is refreshed here so

@@ -102,7 +102,7 @@ public class DevPanelView : MonoBehaviour
             LevelManager.THIS.deactivateLevel();
         GameController.instance.hideMainUI();
         GameController.instance.animator.SetTrigger("ToMatch3");
-        GameController.instance.startSweetSugarGame(GameResourses.instance.allLevels[levelsDropdown.options[levelsDropdown.value].text], isDebugMode: true);
+        GameController.instance.startSweetSugarGame(GameResourses.instance.allLevels[levelsDropdown.options[levelsDropdown.value].text], null, null, null, null, true);
         close();
     }
 

@@ -133,7 +133,7 @@ public class FStoryModel
         if (item.previewTexture == null)
         {
             // Loads once and caches it on the item; later calls return the cached texture.
-            item.previewTexture = GameResourses.LoadTexture(this.path + "\\Previews\\" + item.previewImage + ".png");
+            item.previewTexture = GameResourses.LoadTexture(System.IO.Path.Combine(this.path, "Previews", item.previewImage + ".png"));
         }
 
         return item.previewTexture;

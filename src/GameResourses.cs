@@ -100,7 +100,7 @@ public class GameResourses : MonoBehaviour
 
                     DirectoryInfo dirInfo = Directory.GetParent(path);
                     fStoryModel.path = dirInfo.FullName;
-                    fStoryModel.previewTexture = LoadTexture(dirInfo + "\\preview.png");
+                    fStoryModel.previewTexture = LoadTexture(Path.Combine(dirInfo.FullName, "preview.png"));
 
                     List<string> filesInDir = new List<string>(Directory.GetFiles(dirInfo.FullName));
                     for (int i = 0; i < filesInDir.Count; i++)
@@ -109,7 +109,7 @@ public class GameResourses : MonoBehaviour
                         {
                             // The file path is turned into a Resources path, which works only for
                             // scripts stored under Assets/Resources.
-                            Script loadedScript = Resources.Load<Script>(filesInDir[i].Replace("\\", "/").Replace("Assets/Resources/", "").Replace(".nani", ""));
+                            Script loadedScript = Resources.Load<Script>(filesInDir[i].Replace("\\", "/").Replace(Application.dataPath + "/Resources/", "").Replace(".nani", ""));
                             // Each label in a script becomes one scene the developer panel can
                             // jump to.
                             loadedScript.GetLables().ForEach(label =>

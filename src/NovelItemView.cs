@@ -132,5 +132,7 @@ public class NovelItemView : MonoBehaviour
 
     private void setProgressText(string text)
     {
+        progressText.text = text;
+        progressTextGlow.text = text;
     }
 }

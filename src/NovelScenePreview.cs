@@ -39,7 +39,7 @@ public class NovelScenePreview : MonoBehaviour
     /// Switches the tile between locked and unlocked look. Repeating the current state does
     /// nothing, so the blur and sepia are applied once per change.
     /// </summary>
-    public void showEnable(bool passed, bool animate)
+    public void showEnable(bool passed, bool animate = false)
     {
         if (scenarioOpened == passed) return;
 

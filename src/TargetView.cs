@@ -149,6 +149,7 @@ public class TargetView : MonoBehaviour
                         if (debugShowMultipleTargets)
                         {
                             var debugTartget = Instantiate(debugTartgetPrefab, targetImage.transform.parent);
+                            debugTartget.name = i.ToString();
                             debugTartget.GetComponent<Image>().rectTransform.anchoredPosition =
                                 new Vector2(120 + multipleTargetsList.Count * 120, 0);
                             debugTartget.GetComponent<Image>().sprite = targetSprites[i];

@@ -39,7 +39,7 @@ public class TargetsUI : MonoBehaviour
         // If the level was already past PrePlay before subscribing, the event was missed, so the
         // handler is called directly.
         LevelManager.OnLevelLoaded += OnLevelLoaded;
-        if (LevelManager.GetGameStatus() > LevelManager.GameState.PrePlay)
+        if (LevelManager.GetGameStatus() > GameState.PrePlay)
             OnLevelLoaded();
     }
     void OnDisable()
