@@ -94,7 +94,14 @@ public static class SceneBuilder
         preview.routUpImage = add<Image>("RouteUp", preview.transform);
         preview.routDownImage = add<Image>("RouteDown", preview.transform);
         preview.routStraightImage = add<Image>("RouteStraight", preview.transform);
-        setPrivate(preview, "uIEffect", preview.previewImage.gameObject.AddComponent<UIEffect>());
+        var effect = preview.previewImage.gameObject.AddComponent<UIEffect>();
+        setPrivate(preview, "uIEffect", effect);
+        // A preview starts locked, and looks it.
+        effect.effectMode = EffectMode.Sepia;
+        effect.blurMode = BlurMode.DetailBlur;
+        effect.blurFactor = 1;
+        effect.advancedBlur = true;
+        preview.previewImage.color = HexConverter.HexToColor("#4244D1BC");
 
         gc.devButton = add<CanvasGroup>("DevButton", ui);
 

@@ -316,9 +316,9 @@ public class GameController : MonoBehaviour {
 
     public void savePassedScenarioToPlayer(string scenario) {
         // The count rises only the first time a preview scenario other than the story's start
-        // script is played. It is written back each time, so replays leave it unchanged.
+        // script is played. It is written back each time, unchanged on replays.
         int passedScenesCount = player.getPassedScenesCount(fStoryModel.id);
-        if (fStoryModel.previewsScenarioIds.Contains(scenario) && fStoryModel.naninovelScenario != scenario) passedScenesCount++;
+        if (fStoryModel.previewsScenarioIds.Contains(scenario) && fStoryModel.naninovelScenario != scenario && !player.isScenaryOpened(fStoryModel.id, scenario)) passedScenesCount++;
         player.saveScenarioToOpened(fStoryModel.id, scenario, passedScenesCount);
         if (novelTreeScreenController != null) {
             novelTreeScreenController.enableNovelPreview(scenario);
