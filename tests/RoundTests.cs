@@ -129,6 +129,7 @@ public class RoundTests : SceneTest
         Assert.Equal(GameState.Playing, level.gameStatus);
         run(panel + "winLevel 1\nframes 120");
         Assert.Equal(1, level.stars);
+        Assert.Equal(1, level.winRate);
         Assert.Equal(GameState.Win, level.gameStatus);
         Assert.Equal("Next", text("MenuComplete/LeftButton/Label"));
         run("click MenuComplete/LeftButton");

@@ -28,7 +28,10 @@ public class StoreTests : SceneTest
         store.close();
 
         game.showNovelTree(story("lighthouse"));
+        game.player.coins = 20;
         Assert.Equal("StoreBack", game.showBoosterStore().backImage.sprite.name);
+        run("call ItemBomb BoosterStoreItem handleClick");
+        Assert.Equal(0, game.player.coins);
         game.showBoosterStore().close();
 
         game.fStoryModel = null;
