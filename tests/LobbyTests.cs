@@ -18,7 +18,7 @@ public class LobbyTests : SceneTest
         Assert.Equal("BackToMenu", state(game.animator));
         Assert.Equal("menu", MusicBase.Instance.playing.name);
         Assert.Equal("en", Engine.GetService<ILocalizationManager>().SelectedLocale);
-        Assert.Equal(2, find("Stories/Content").transform.childCount);
+        Assert.Equal(2, SceneRunner.all<NovelItemView>().Count());
 
         game.player.coins = 25;
         LeanLocalization.CurrentLanguage = "Russian";

@@ -59,23 +59,14 @@ namespace UnityEngine
 
         public static void Destroy(Object obj)
         {
-            if (!obj) return;
-            if (obj is GameObject go)
+            if (!(obj is GameObject go) || !go) return;
+            if (go.activeInHierarchy) SceneRunner.activation(go, false);
+            foreach (GameObject o in go.tree(true))
             {
-                if (go.activeInHierarchy) SceneRunner.activation(go, false);
-                foreach (GameObject o in go.tree(true))
-                {
-                    o.destroyed = true;
-                    o.components.ForEach(c => c.destroyed = true);
-                }
-                go.transform.SetParent(null);
+                o.destroyed = true;
+                o.components.ForEach(c => c.destroyed = true);
             }
-            else if (obj is Component c)
-            {
-                if (c is MonoBehaviour b && c.gameObject.activeInHierarchy) SceneRunner.disable(b);
-                c.gameObject.components.Remove(c);
-                c.destroyed = true;
-            }
+            go.transform.SetParent(null);
         }
     }
 
@@ -117,7 +108,7 @@ namespace UnityEngine
 
         public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
         public T GetComponentInChildren<T>() => GetComponentsInChildren<T>().FirstOrDefault();
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) => tree(includeInactive).SelectMany(o => o.components.OfType<T>()).ToArray();
+        public T[] GetComponentsInChildren<T>() => tree(false).SelectMany(o => o.components.OfType<T>()).ToArray();
 
         /// <summary>
         /// The object and its descendants, depth first; inactive ones only when asked for.
@@ -197,8 +188,6 @@ namespace UnityEngine
         public Vector3 localScale = new Vector3(1, 1, 1);
 
         public Transform parent { get { return parentTransform; } set { SetParent(value); } }
-        public int childCount => children.Count;
-        public Transform GetChild(int index) => children[index];
 
         public void SetParent(Transform newParent)
         {
