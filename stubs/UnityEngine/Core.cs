@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.Json;
-using System.Text.Json.Serialization;
 
 namespace UnityEngine
 {
@@ -101,22 +100,11 @@ namespace UnityEngine
 
     public static class JsonUtility
     {
-        // Public fields, as Unity's serializer; references to engine objects are not written or read.
-        static readonly JsonSerializerOptions options = new JsonSerializerOptions { IncludeFields = true, Converters = { new ObjectReferences() } };
+        // Public fields, as Unity's serializer writes and reads them.
+        static readonly JsonSerializerOptions options = new JsonSerializerOptions { IncludeFields = true };
 
         public static T FromJson<T>(string json) => JsonSerializer.Deserialize<T>(json, options);
         public static string ToJson(object obj) => JsonSerializer.Serialize(obj, obj.GetType(), options);
-
-        class ObjectReferences : JsonConverter<Object>
-        {
-            public override bool CanConvert(Type type) => typeof(Object).IsAssignableFrom(type);
-            public override Object Read(ref Utf8JsonReader reader, Type type, JsonSerializerOptions options)
-            {
-                reader.Skip();
-                return null;
-            }
-            public override void Write(Utf8JsonWriter writer, Object value, JsonSerializerOptions options) => writer.WriteNullValue();
-        }
     }
 
     /// <summary>
