@@ -122,7 +122,7 @@ namespace UnityEngine
                     yield return o;
         }
 
-        public static GameObject Find(string name) => SceneRunner.roots.ToList().SelectMany(r => r.tree(false)).FirstOrDefault(o => o.name == name);
+        public static GameObject Find(string name) => SceneRunner.all<Transform>().FirstOrDefault(t => t.name == name)?.gameObject;
 
         public void SendMessage(string methodName)
         {
