@@ -74,14 +74,16 @@ public static class Host
 
     /// <summary>
     /// call &lt;object&gt; &lt;component&gt; &lt;method&gt; [arguments]: a public method of a component, static ones too,
-    /// with arguments of simple types; "null" passes null.
+    /// with arguments of simple types; "null" passes null. A static method needs no active object.
     /// </summary>
     static string call(string[] words)
     {
-        GameObject go = Find(words[1]) ?? throw new ArgumentException("no active " + words[1]);
-        Component component = go.components.FirstOrDefault(c => c.GetType().Name == words[2]) ?? throw new ArgumentException($"no {words[2]} on {words[1]}");
+        Component component = Find(words[1])?.components.FirstOrDefault(c => c.GetType().Name == words[2]);
+        // With no such active component, only the static methods of the game's component type are reached.
+        Type type = component?.GetType() ?? typeof(GameController).Assembly.GetTypes().FirstOrDefault(t => t.Name == words[2] && t.IsSubclassOf(typeof(Component)))
+            ?? throw new ArgumentException($"no {words[2]} on an active {words[1]}");
         string[] args = words.Skip(4).ToArray();
-        foreach (MethodInfo method in component.GetType().GetMethods().Where(m => m.Name == words[3]))
+        foreach (MethodInfo method in type.GetMethods().Where(m => m.Name == words[3] && (component != null || m.IsStatic)))
         {
             ParameterInfo[] parameters = method.GetParameters();
             if (args.Length > parameters.Length || parameters.Skip(args.Length).Any(p => !p.HasDefaultValue)) continue;
