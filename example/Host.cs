@@ -7,6 +7,7 @@ using System.Text;
 using System.Text.RegularExpressions;
 using Coffee.UIEffects;
 using Naninovel;
+using SweetSugar.Scripts.Core;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -104,7 +105,7 @@ public static class Host
     }
 
     /// <summary>
-    /// The visible UI: the novel's position, then each active object with its texts, images, fills, alphas,
+    /// The visible UI: the novel's position and the music with its volume, then each active object with its texts, images, fills, alphas,
     /// positions, dropdown options and animator states.
     /// </summary>
     static string show(GameObject from)
@@ -113,6 +114,8 @@ public static class Host
         IScriptPlayer player = Engine.GetService<IScriptPlayer>();
         if (from == null && player?.PlayedScript != null)
             text.AppendLine($"novel: {player.PlayedScript.name}#{player.PlayedScript.Lines.Take(player.PlayedIndex + 1).OfType<LabelScriptLine>().LastOrDefault()?.LabelText}");
+        if (from == null && MusicBase.Instance?.playing != null)
+            text.AppendLine($"music: {MusicBase.Instance.playing.name} {MusicBase.Instance.trackVolume:0.##}");
         void write(GameObject go, int depth)
         {
             text.Append(' ', depth * 2).Append(go.name);

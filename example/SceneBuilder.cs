@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -19,7 +20,9 @@ public static class SceneBuilder
 {
     static readonly BoostType[] boostTypes = (BoostType[])System.Enum.GetValues(typeof(BoostType));
 
-    public static void Build(string dataPath, string saveFolder)
+    /// <param name="sceneStories">fill GameResourses.fStories as the designer fills it in the scene, with tree prefabs,
+    /// themes and music; otherwise the stories are read from the data folder</param>
+    public static void Build(string dataPath, string saveFolder, bool sceneStories = false)
     {
         SceneRunner.Clear();
         Engine.Destroy();
@@ -104,6 +107,17 @@ public static class SceneBuilder
         preview.previewImage.color = HexConverter.HexToColor("#4244D1BC");
 
         gc.devButton = add<CanvasGroup>("DevButton", ui);
+
+        // Listed out of order, as Awake sorts them; ids, scenarios and keys as in the data folder, so progress and
+        // translations carry over.
+        if (sceneStories)
+            res.fStories = new List<FStoryModel>
+            {
+                sceneStory("Orchard", 2, 0.6f, 7, new Texture2D(5, 4), new Texture2D(12, 8), treePrefab(prefabs, preview.gameObject, "Orchard", 2400,
+                    ("Start", 0, 0), ("Gate", 600, 150), ("Well", 600, -150), ("Hive", 1200, 225), ("Barn", 1200, 75), ("Mill", 1200, -75), ("Creek", 1200, -225), ("Harvest", 1800, 225))),
+                sceneStory("Lighthouse", 1, 0.8f, 6, new Texture2D(3, 2), new Texture2D(16, 9), treePrefab(prefabs, preview.gameObject, "Lighthouse", 1600,
+                    ("Start", 0, 0), ("Shore", 400, 150), ("Tower", 400, -150), ("Boat", 800, 225), ("Cave", 800, 75), ("Lamp", 800, -150), ("Storm", 1200, 75))),
+            };
 
         res.boostProducts = boostTypes.Select((t, i) => new BoostProduct { boostType = t, name = "boost." + t, description = $"boost.{t}.description", GemPrices = 10 * (i + 1), icon = sprite(t + "Icon", 64, 48) }).ToList();
         res.settingsDialogPrefab = obj("SettingsDialog", prefabs);
@@ -210,6 +224,34 @@ public static class SceneBuilder
         game.SetActive(true);
         match3.SetActive(true);
         hidder.SetActive(true);
+    }
+
+    static FStoryModel sceneStory(string name, int order, float musicVolume, int totalScenesCount, Texture2D previewTexture, Texture2D themeBackTexture, GameObject tree)
+    {
+        string id = name.ToLowerInvariant();
+        return new FStoryModel
+        {
+            id = id, order = order, naninovelScenario = name + "_Start", title = id + ".title", description = id + ".description", totalScenesCount = totalScenesCount,
+            previewTexture = previewTexture, themeBackTexture = themeBackTexture, music = new AudioClip { name = id + "Theme" }, musicVolume = musicVolume, previewsTreePrefab = tree,
+        };
+    }
+
+    /// <summary>
+    /// A story's map as the designer lays it out: a preview a scenario, named by it, at its place; the map draws no
+    /// route lines.
+    /// </summary>
+    static GameObject treePrefab(Transform prefabs, GameObject preview, string story, float width, params (string scene, float x, float y)[] tiles)
+    {
+        var tree = add<NovelPreviewsController>(story + "Tree", prefabs);
+        tree.GetComponent<RectTransform>().sizeDelta = new Vector2(width, 600);
+        foreach (var tile in tiles)
+        {
+            var tilePreview = Object.Instantiate(preview, tree.transform).GetComponent<NovelScenePreview>();
+            tilePreview.name = tilePreview.naninovelScenario = story + "_" + tile.scene;
+            tilePreview.GetComponent<RectTransform>().anchoredPosition = new Vector2(tile.x, tile.y);
+            new[] { tilePreview.routUpImage, tilePreview.routDownImage, tilePreview.routStraightImage }.ToList().ForEach(route => route.gameObject.SetActive(false));
+        }
+        return tree.gameObject;
     }
 
     static GameObject obj(string name, Transform parent, bool active = true)

@@ -202,6 +202,7 @@ public class DevPanelView : MonoBehaviour
     public void openAllScenaries()
     {
         GameController.instance.player.allScenariesOpened = true;
+        GameController.instance.novelTreeScreenController.novelPreviewsController.enableAllPreviews(true);
     }
 
     /// <summary>
@@ -212,6 +213,7 @@ public class DevPanelView : MonoBehaviour
     {
         GameController.instance.player.allScenariesOpened = false;
         GameController.instance.player.dropData();
+        GameController.instance.novelTreeScreenController.novelPreviewsController.enableAllPreviews(false);
     }
 
     public void dropBoosters()

@@ -15,14 +15,17 @@ public abstract class SceneTest : IDisposable
 {
     protected readonly string save = Directory.CreateTempSubdirectory().FullName;
 
-    protected SceneTest()
+    readonly bool sceneStories;
+
+    protected SceneTest(bool sceneStories = false)
     {
+        this.sceneStories = sceneStories;
         restart();
     }
 
     protected void restart()
     {
-        SceneBuilder.Build(Host.findAssets(), save);
+        SceneBuilder.Build(Host.findAssets(), save, sceneStories);
         SceneRunner.Frames(1);
     }
 

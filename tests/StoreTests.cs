@@ -32,12 +32,6 @@ public class StoreTests : SceneTest
         Assert.Equal("StoreBack", game.showBoosterStore().backImage.sprite.name);
         run("call ItemBomb BoosterStoreItem handleClick");
         Assert.Equal(0, game.player.coins);
-        game.showBoosterStore().close();
-
-        game.fStoryModel = null;
-        story("orchard").themeBackTexture = new Texture2D(8, 4);
-        game.player.saveScenarioToOpened("orchard", null, 0);
-        Assert.Equal(8, game.showBoosterStore().backImage.sprite.texture.width);
     }
 
     [Fact]

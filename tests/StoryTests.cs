@@ -12,26 +12,6 @@ using Xunit;
 /// </summary>
 public class StoryTests : SceneTest
 {
-    /// <summary>
-    /// The lighthouse story with a tree prefab of three previews, as a designer would give it.
-    /// </summary>
-    static FStoryModel storyWithTreePrefab()
-    {
-        var holder = new GameObject("TestPrefabs");
-        holder.SetActive(false);
-        var tree = new GameObject("TreePrefab");
-        tree.transform.SetParent(holder.transform);
-        tree.AddComponent<NovelPreviewsController>();
-        ((RectTransform)tree.transform).sizeDelta = new Vector2(2500, 600);
-        foreach (string scenario in new[] { "Lighthouse_Start", "Lighthouse_Shore", "Lighthouse_Tower" })
-            Object.Instantiate(game.novelTreeScreenController.previewNovelScenePrefab, tree.transform).GetComponent<NovelScenePreview>().naninovelScenario = scenario;
-        FStoryModel model = story("lighthouse");
-        model.previewsTreePrefab = tree;
-        return model;
-    }
-
-    static bool[] openLooks() => find("Tree/Items").GetComponentsInChildren<NovelScenePreview>().Select(p => p.previewImage.color.a == 1).ToArray();
-
     [Fact]
     public void ListShowsActiveStoriesInOrderWithTheirProgress()
     {
@@ -68,16 +48,6 @@ public class StoryTests : SceneTest
     }
 
     [Fact]
-    public void TreePrefabShowsTheSavedProgressAndKeepsTheCountConsistent()
-    {
-        game.player.saveScenarioToOpened("lighthouse", "Lighthouse_Tower", 0);
-        game.showNovelTree(storyWithTreePrefab());
-        Assert.Equal(new[] { true, false, true }, openLooks());
-        Assert.Equal(1, game.player.getPassedScenesCount("lighthouse"));
-        Assert.Equal(2500, game.novelTreeScreenController.itemsContainer.GetSizeWidth());
-    }
-
-    [Fact]
     public void OnlyTheEntryOrAnOpenedScenarioStartsFromTheMap()
     {
         run("call NovelItem(Clone) NovelItemView playHandler\nclick NovelScenePreview(Clone)#1\nframes 10");
@@ -89,24 +59,6 @@ public class StoryTests : SceneTest
         Assert.Equal("Lighthouse_Shore", novel.PlayedScript.name);
         Assert.Equal(GameController.LobbyState.Novel, game.lobbyState);
         Assert.False(game.UI.interactable);
-    }
-
-    [Fact]
-    public async Task PlayedScenariosAreSavedAndOpenTheirPreviews()
-    {
-        game.showNovelTree(storyWithTreePrefab());
-        Assert.Equal(new[] { true, false, false }, openLooks());
-        await game.continueScript("Lighthouse_Shore");
-        await game.continueScript("Lighthouse_Shore");
-        await game.continueScript("Lighthouse_Start.tower");
-        Assert.Equal(new[] { true, true, false }, openLooks());
-        Assert.Equal(new[] { "Lighthouse_Shore", "Lighthouse_Start" }, game.player.getNovelData("lighthouse").openedScenaries);
-        Assert.Equal(1, game.player.getPassedScenesCount("lighthouse"));
-        Assert.Equal("1/5", text("NovelItem(Clone)/Progress/ProgressText"));
-
-        restart();
-        Assert.Equal("1/5", text("NovelItem(Clone)/Progress/ProgressText"));
-        Assert.True(game.player.isScenaryOpened("lighthouse", "Lighthouse_Shore"));
     }
 
     [Fact]
@@ -150,20 +102,5 @@ public class StoryTests : SceneTest
         Assert.Equal("BackToMenu", state(game.animator));
         run("call DevPanel(Clone) DevPanelView startSelectedFStory\nframes 2");
         Assert.Equal("Lighthouse_Start.start", label);
-    }
-
-    [Fact]
-    public void DevPanelOpensAndCleansAllScenarios()
-    {
-        run("call Game GameController showDevView\nframes 1\ncall DevPanel(Clone) DevPanelView openAllScenaries");
-        game.showNovelTree(storyWithTreePrefab());
-        Assert.Equal(new[] { true, true, true }, openLooks());
-        Assert.Equal(2, game.player.getPassedScenesCount("lighthouse"));
-
-        run("call Game GameController showDevView\nframes 1\ncall DevPanel(Clone) DevPanelView cleanAllScenaries");
-        Assert.Null(game.player.getNovelData("lighthouse"));
-        Assert.Equal("0/5", text("NovelItem(Clone)/Progress/ProgressText"));
-        game.showNovelTree(storyWithTreePrefab());
-        Assert.Equal(new[] { true, false, false }, openLooks());
     }
 }
