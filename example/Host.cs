@@ -105,8 +105,8 @@ public static class Host
     }
 
     /// <summary>
-    /// The visible UI: the novel's position and the music with its volume, then each active object with its texts, images, fills, alphas,
-    /// positions, dropdown options and animator states.
+    /// The visible UI: the novel's position and the music with its volume, then each active object with its texts,
+    /// images, fills, alphas, positions, dropdown options and animator states.
     /// </summary>
     static string show(GameObject from)
     {

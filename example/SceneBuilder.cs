@@ -249,7 +249,8 @@ public static class SceneBuilder
             var tilePreview = Object.Instantiate(preview, tree.transform).GetComponent<NovelScenePreview>();
             tilePreview.name = tilePreview.naninovelScenario = story + "_" + tile.scene;
             tilePreview.GetComponent<RectTransform>().anchoredPosition = new Vector2(tile.x, tile.y);
-            new[] { tilePreview.routUpImage, tilePreview.routDownImage, tilePreview.routStraightImage }.ToList().ForEach(route => route.gameObject.SetActive(false));
+            foreach (Image route in new[] { tilePreview.routUpImage, tilePreview.routDownImage, tilePreview.routStraightImage })
+                route.gameObject.SetActive(false);
         }
         return tree.gameObject;
     }
