@@ -32,7 +32,6 @@ public class AlertDialog : MonoBehaviour
         // The object is kept inactive while its fields are set; setDialog activates it at the end.
         alertDialogGameobject.SetActive(false);
         AlertDialog alertDialog = alertDialogGameobject.GetComponent<AlertDialog>();
-        // The title is passed on but never shown, since setDialog does not use it.
         alertDialog.setDialog(text, title, leftButtonLabel, rightButtonLabel);
         return alertDialog;
     }
@@ -58,6 +57,7 @@ public class AlertDialog : MonoBehaviour
             rightButton.SetActive(true);
             rightButtonText.text = rightButtonLabel;
         }
+        titleText.text = title;
         descriptionText.text = text;
         gameObject.SetActive(true);
     }

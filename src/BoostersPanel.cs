@@ -10,8 +10,7 @@ public class BoostersPanel : MonoBehaviour
 
     void Start()
     {
-        // The handler is never removed, so the player keeps a reference to this panel after it is
-        // destroyed.
+        // The handler is removed in OnDestroy, so the player keeps no reference to a destroyed panel.
         GameController.instance.player.onBoostersChange += refresh;
         refresh();
     }
@@ -31,6 +30,11 @@ public class BoostersPanel : MonoBehaviour
     private void OnEnable()
     {
         
+    }
+
+    private void OnDestroy()
+    {
+        GameController.instance.player.onBoostersChange -= refresh;
     }
 
     void Update()

@@ -77,6 +77,7 @@ public class DialogRoundComplete : MonoBehaviour
         {
             if (i < stars.Length)
             {
+                stars[i].SetActive(true);
                 SoundBase.Instance.PlayOneShot(SoundBase.Instance.star[i - 1]);
                 yield return new WaitForSeconds(0.5f);
 

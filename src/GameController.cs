@@ -248,8 +248,9 @@ public class GameController : MonoBehaviour {
         }
         LevelManager.THIS.finishLevel();
         if (win) {
-            // A win unlocks the level after the current one; a loss leaves progress unchanged.
-            PlayerPrefs.SetInt("OpenLevel", LevelManager.THIS.currentLevel + 1);
+            // A win unlocks the level after the current one, never relocking a later one; a loss
+            // leaves progress unchanged.
+            PlayerPrefs.SetInt("OpenLevel", Math.Max(PlayerPrefs.GetInt("OpenLevel"), LevelManager.THIS.currentLevel + 1));
             CrosssceneData.openNextLevel = true;
         }
         if (string.IsNullOrEmpty(gotoLabel)) {

@@ -47,6 +47,7 @@ public class NovelItemView : MonoBehaviour
         }
         isEmptyTarget = false;
 
+        previewImage.gameObject.SetActive(true);
         previewImage.sprite = Sprite.Create(fStoryModel.previewTexture, new Rect(0, 0, fStoryModel.previewTexture.width, fStoryModel.previewTexture.height), new Vector2(0.5f, 0.5f), 100.0f);
 
         UpdateLocalization();
@@ -56,11 +57,13 @@ public class NovelItemView : MonoBehaviour
 
     public void refreshAvailability(bool value)
     {
-        // Locking also hides the progress texts, but unlocking does not show them again.
+        // Locking hides the progress texts and unlocking shows them again.
         isLocked = !value;
         if(value)
         {
             padlockImage.gameObject.SetActive(false);
+            progressText.gameObject.SetActive(true);
+            progressTextGlow.gameObject.SetActive(true);
             playButton.enabled = true;
             playButtonText.alpha = 1.0f;
         } else

@@ -26,9 +26,8 @@ public class NovelPreviewsController : MonoBehaviour
         }
         int passedPreviewsCount = 0;
         items.ForEach(novelScenePreview => {
-            // Add throws on a repeated scenario, so calling this a second time on the same object
-            // fails unless the dictionary is cleared first.
-            itemsByScenario.Add(novelScenePreview.naninovelScenario, novelScenePreview);
+            // Set, not added, so calling this a second time on the same object refreshes it.
+            itemsByScenario[novelScenePreview.naninovelScenario] = novelScenePreview;
             // The story's own first scenario is always open and counts as passed.
             if(GameController.instance.player.allScenariesOpened || fStoryModel.naninovelScenario == novelScenePreview.naninovelScenario)
             {

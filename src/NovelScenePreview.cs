@@ -93,17 +93,12 @@ public class NovelScenePreview : MonoBehaviour
             return;
         }
 
-        // A scene with no children shows no lines and keeps its current sprite, even if it has a
-        // preview texture.
-        if (this.item.childrenScene == null || this.item.childrenScene.Count <= 0)
-            return;
-
-        // One child draws a straight line, two children draw the up and down lines; other counts
-        // show none.
-        if(this.item.childrenScene.Count == 1)
+        // One child draws a straight line, two children draw the up and down lines; other counts,
+        // a scene with no children among them, show none.
+        if(this.item.childrenScene?.Count == 1)
             routStraightImage.gameObject.SetActive(true);
 
-        if (this.item.childrenScene.Count == 2)
+        if (this.item.childrenScene?.Count == 2)
         {
             routUpImage.gameObject.SetActive(true);
             routDownImage.gameObject.SetActive(true);

@@ -25,7 +25,7 @@ public class ScenarioScreenController : MonoBehaviour
             itemsByFStoryModel.Add(fStory, novelItemView);
         });
         refreshNovelsPreviewsAvailability();
-        // These handlers are never removed, so the player keeps a reference to this screen.
+        // These handlers are removed in OnDestroy, so the player keeps no reference to a destroyed screen.
         GameController.instance.player.onNovelPassedScenesCountChange += refreshNovelsPreviewsProgess;
         GameController.instance.player.onNovelPassedScenesCountChange += refreshNovelsPreviewsAvailability;
     }
@@ -39,8 +39,6 @@ public class ScenarioScreenController : MonoBehaviour
         bool lastNovelAvailability = false;
         fStorys.ForEach(fStory => {
             bool available = player.getPassedScenesCount(fStory.id) >= fStory.passedScenesCount || player.allScenariesOpened;
-            // Overrides the check above, so every story is shown as available.
-            available = true;
             if (available || fStoryCounter == 0) {
                 itemsByFStoryModel[fStory].refreshAvailability(true);
                 lastNovelAvailability = available;
@@ -59,6 +57,12 @@ public class ScenarioScreenController : MonoBehaviour
         fStorys.ForEach(fStory => {
             itemsByFStoryModel[fStory].refreshProgress();
         });
+    }
+
+    private void OnDestroy()
+    {
+        GameController.instance.player.onNovelPassedScenesCountChange -= refreshNovelsPreviewsProgess;
+        GameController.instance.player.onNovelPassedScenesCountChange -= refreshNovelsPreviewsAvailability;
     }
 
     // Update is called once per frame

@@ -132,9 +132,9 @@ public class TargetView : MonoBehaviour
                     {
                         if (targetResources != null)
                         {
-                            // With a resource list assigned, an id that matches no extraObject
-                            // name makes Find return null and this line throws.
-                            targetImage.sprite = targetResources.Find(x => x.id == subTargetContainer.extraObject.name).icon;
+                            // An extraObject name that matches no resource id falls back to the
+                            // sub-target's own sprite.
+                            targetImage.sprite = targetResources.Find(x => x.id == subTargetContainer.extraObject.name)?.icon ?? targetSprites[i];
                         }
                         else
                         {

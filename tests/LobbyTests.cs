@@ -119,6 +119,7 @@ public class LobbyTests : SceneTest
     {
         var answers = new List<bool>();
         AlertDialog.showAlert("Title", "Sure?", "Yes", "").setCallback(answers.Add);
+        Assert.Equal("Title", text("AlertDialog(Clone)/Title"));
         Assert.Equal("Sure?", text("AlertDialog(Clone)/Description"));
         Assert.Equal("Yes", text("AlertDialog(Clone)/LeftButton/Label"));
         Assert.Null(find("AlertDialog(Clone)/RightButton"));

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using SweetSugar.Scripts.Core;
 using UnityEngine;
 using UnityEngine.UI;
@@ -64,9 +65,12 @@ public class RoundTests : SceneTest
         Assert.Contains("Active", targets.target.animator.triggers);
         Assert.Equal("active", targets.target.descriptionText.font.name);
 
+        var resources = (System.Collections.IList)typeof(TargetView).GetField("targetResources", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(targets.target);
+        resources.RemoveAt(3);
         startRound(2);
         Assert.False(targets.targetExtra.gameObject.activeSelf);
         Assert.Equal("0/5", targets.target.progressText.text);
+        Assert.Equal("yellow", targets.target.targetImage.sprite.name);
     }
 
     [Fact]
@@ -80,6 +84,7 @@ public class RoundTests : SceneTest
         Assert.Equal("Light the lamp", text("MenuComplete/LeftButton/Label"));
         Assert.Equal("Climb the tower", text("MenuComplete/RightButton/Label"));
         Assert.Equal(new[] { "star1", "star2", "star3" }, SoundBase.Instance.played.Select(c => c.name));
+        Assert.NotNull(find("MenuComplete/Star3"));
         Assert.Equal("90", text("MenuComplete/Score"));
         run("click MenuComplete/LeftButton\nframes 1");
         Assert.Equal(2, PlayerPrefs.GetInt("OpenLevel"));
@@ -96,6 +101,12 @@ public class RoundTests : SceneTest
         Assert.Equal(3, PlayerPrefs.GetInt("OpenLevel"));
         Assert.Equal(GameController.LobbyState.Menu, game.lobbyState);
         Assert.True(game.UI.interactable);
+
+        startRound(1, false);
+        collect("blue", 3);
+        collect("red", 2);
+        run("click Target\nframes 120\nclick MenuComplete/LeftButton");
+        Assert.Equal(3, PlayerPrefs.GetInt("OpenLevel"));
     }
 
     [Fact]

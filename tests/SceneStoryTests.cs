@@ -34,6 +34,10 @@ public class SceneStoryTests : SceneTest
         Assert.Equal(new[] { true, false, true, false, false, false, false }, openLooks());
         Assert.Equal(1, game.player.getPassedScenesCount("lighthouse"));
         Assert.Equal(1920, game.novelTreeScreenController.itemsContainer.GetSizeWidth());
+        game.player.saveScenarioToOpened("lighthouse", "Lighthouse_Shore", 1);
+        game.novelTreeScreenController.novelPreviewsController.setFStoryModel(story("lighthouse"));
+        Assert.Equal(new[] { true, true, true, false, false, false, false }, openLooks());
+        Assert.Equal(2, game.player.getPassedScenesCount("lighthouse"));
 
         run("call TopPanel TopUIPanelController backButtonHandler\ncall NovelItem(Clone)#1 NovelItemView playHandler");
         Assert.Equal(8, openLooks().Length);

@@ -76,6 +76,11 @@ public class StoreTests : SceneTest
         Assert.Equal("50", text("BoosterStore(Clone)/Money"));
         run("call DevPanel(Clone) DevPanelView dropBoosters");
         Assert.Equal(new[] { "0", "0", "0" }, bombCounts());
+
+        var count = find("BoostersPanel/BoosterBomb/Count").GetComponent<TMPro.TextMeshProUGUI>();
+        Object.Destroy(find("BoostersPanel"));
+        game.player.changeBooster(BoostType.Bomb, 1);
+        Assert.Equal("0", count.text);
     }
 
     [Fact]

@@ -22,9 +22,19 @@ public class StoryTests : SceneTest
         Assert.Equal(new[] { "0/5", "0/6" }, items.Select(i => i.progressText.text));
         Assert.False(items[0].padlockImage.gameObject.activeSelf);
 
+        story("lighthouse").passedScenesCount = 2;
+        story("orchard").passedScenesCount = 3;
+        game.scenarioScreenController.refreshNovelsPreviewsAvailability();
+        Assert.True(items[1].padlockImage.gameObject.activeSelf);
+
         game.player.saveScenarioToOpened("lighthouse", "Lighthouse_Shore", 2);
+        Assert.False(items[1].padlockImage.gameObject.activeSelf);
         Assert.Equal("2/5", items[0].progressText.text);
         Assert.Equal(275f * 2 / 6, items[0].progressImage.rectTransform.sizeDelta.x, 3);
+
+        Object.Destroy(find("Stories"));
+        game.player.saveScenarioToOpened("lighthouse", "Lighthouse_Tower", 3);
+        Assert.Equal("2/5", items[0].progressText.text);
     }
 
     [Fact]
@@ -37,6 +47,7 @@ public class StoryTests : SceneTest
         Assert.Equal(0.6f, MusicBase.Instance.trackVolume);
         NovelScenePreview[] previews = find("Tree/Items").GetComponentsInChildren<NovelScenePreview>();
         Assert.Equal(8, previews.Length);
+        Assert.All(previews, p => Assert.NotNull(p.previewImage.sprite));
         float y(string id) => previews.Single(p => p.item.id == id).GetAnchoredPositionY();
         Assert.Equal(new[] { -230f, -76.67f, 76.67f, 230f }, new[] { "Orchard_Creek", "Orchard_Mill", "Orchard_Barn", "Orchard_Hive" }.Select(id => (float)System.Math.Round(y(id), 2)));
         Assert.Equal(-300, previews[0].GetComponent<RectTransform>().anchoredPosition.x);

@@ -61,6 +61,8 @@ namespace UnityEngine
         {
             if (!(obj is GameObject go) || !go) return;
             if (go.activeInHierarchy) SceneRunner.activation(go, false);
+            foreach (MonoBehaviour b in go.tree(true).SelectMany(o => o.components.OfType<MonoBehaviour>()).Where(b => b.awoken).ToList())
+                SceneRunner.call(b, "OnDestroy");
             foreach (GameObject o in go.tree(true))
             {
                 o.destroyed = true;
