@@ -55,9 +55,9 @@ public class BoosterDragView : MonoBehaviour
     {
         // Offset from the object to the cursor in world space, so the translation moves the icon
         // straight onto the cursor each frame.
-        Vector2 cursorPosition = Camera.main.ScreenToWorldPoint(Input.mousePosition) - transform.position;
+        Vector2 cursorOffset = Camera.main.ScreenToWorldPoint(Input.mousePosition) - transform.position;
 
-        transform.Translate(cursorPosition);
+        transform.Translate(cursorOffset);
 
     }
 

@@ -15,12 +15,12 @@ public class KeyboardController : MonoBehaviour {
     void Update()
     {
         // Always false, so none of the debug shortcuts below can trigger until this is made true.
-        bool c = false;
+        bool debugKeysEnabled = false;
         bool alt = Input.GetKey(KeyCode.LeftAlt);
         bool ctrl = Input.GetKey(KeyCode.LeftControl);
         bool shift = Input.GetKey(KeyCode.LeftShift);
 
-        if (c && ctrl && shift) {
+        if (debugKeysEnabled && ctrl && shift) {
             if (Input.GetKeyDown(KeyCode.D)) {
                 Time.timeScale = 1;
             }
@@ -37,10 +37,10 @@ public class KeyboardController : MonoBehaviour {
 
             if (Input.GetKeyDown(KeyCode.J)) {
                 Debug.Log("KeyCode.J");
-                ICustomVariableManager logicManager = Naninovel.Engine.GetService<ICustomVariableManager>();
+                ICustomVariableManager variableManager = Naninovel.Engine.GetService<ICustomVariableManager>();
                 // Values are set as strings, the same way the novel scripts read them.
-                logicManager.SetVariableValue("win", "false");
-                logicManager.SetVariableValue("winRate", "1");
+                variableManager.SetVariableValue("win", "false");
+                variableManager.SetVariableValue("winRate", "1");
             }
 
             if (Input.GetKeyDown(KeyCode.K)) {

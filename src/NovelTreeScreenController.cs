@@ -36,7 +36,6 @@ public class NovelTreeScreenController : MonoBehaviour
         
     }
 
-    int dd;
     /// <summary>
     /// The column map is rebuilt each time so entries from the previous story do not mix in.
     /// </summary>
@@ -139,9 +138,9 @@ public class NovelTreeScreenController : MonoBehaviour
                     // For example, 0 and 315 become -20 and 335, so the step is 118.33.
                     horisontalCollumn[0].transform.SetAnchoredPositionY(horisontalCollumn[0].GetAnchoredPositionY() - 20);
                     horisontalCollumn[3].transform.SetAnchoredPositionY(horisontalCollumn[3].GetAnchoredPositionY() + 20);
-                    var tempFloat = (horisontalCollumn[3].GetAnchoredPositionY() - horisontalCollumn[0].GetAnchoredPositionY()) / 3;
-                    horisontalCollumn[1].transform.SetAnchoredPositionY(horisontalCollumn[0].GetAnchoredPositionY() + tempFloat);
-                    horisontalCollumn[2].transform.SetAnchoredPositionY(horisontalCollumn[0].GetAnchoredPositionY() + 2 * tempFloat);
+                    var step = (horisontalCollumn[3].GetAnchoredPositionY() - horisontalCollumn[0].GetAnchoredPositionY()) / 3;
+                    horisontalCollumn[1].transform.SetAnchoredPositionY(horisontalCollumn[0].GetAnchoredPositionY() + step);
+                    horisontalCollumn[2].transform.SetAnchoredPositionY(horisontalCollumn[0].GetAnchoredPositionY() + 2 * step);
                 }
             }
         }
@@ -153,8 +152,8 @@ public class NovelTreeScreenController : MonoBehaviour
     /// </summary>
     public void recoursiveHandleScenesParents(FStorySceneItem parentScene, List<FStorySceneItem> childrenScenes)
     {
-        // This value is not used below.
-        Texture previewTexture = fStoryModel.getScenePreviewTexture(parentScene);
+        // Loads the scene's preview texture once and keeps it on the scene.
+        fStoryModel.getScenePreviewTexture(parentScene);
         NovelScenePreview novelScenePreview;
         if (novelPreviewIndex >= novelPreviews.Count)
         {

@@ -236,14 +236,14 @@ public class TargetView : MonoBehaviour
         {
             // Collected count is the goal total minus what is left on the main sub-target.
             // Example: total 20 with 5 left gives 15/20, a bar at 0.75.
-            var ccount = targetObject.destAmount - targetObject.subTargetContainers[mainSubTargetIndex].count;
-            if (oldTargetCount != ccount)
+            var collectedCount = targetObject.destAmount - targetObject.subTargetContainers[mainSubTargetIndex].count;
+            if (oldTargetCount != collectedCount)
             {
-                oldTargetCount = ccount;
+                oldTargetCount = collectedCount;
 
-                setProgressText(ccount + "/" + targetObject.destAmount);
+                setProgressText(collectedCount + "/" + targetObject.destAmount);
 
-                progressImage.DOFillAmount((float)ccount / targetObject.destAmount, 0.4f);
+                progressImage.DOFillAmount((float)collectedCount / targetObject.destAmount, 0.4f);
                 for (var i = 0; i < multipleTargetsList.Count; i++)
                 {
                     var targetContainer =
@@ -252,7 +252,7 @@ public class TargetView : MonoBehaviour
                         targetContainer.count + "/" + targetContainer.totalCount;
                 }
 
-                if (ccount >= targetObject.destAmount)
+                if (collectedCount >= targetObject.destAmount)
                 {
                     playComplete();
                 }
