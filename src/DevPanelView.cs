@@ -115,7 +115,7 @@ public class DevPanelView : MonoBehaviour
         LevelManager.THIS.winRate = winRate;
         // Switching the state to pre-win hands control to the normal win sequence instead of
         // finishing the level directly.
-        LevelManager.THIS.gameStatus = SweetSugar.Scripts.Core.GameState.PreWinAnimations;
+        LevelManager.THIS.gameStatus = GameState.PreWinAnimations;
 
         close();
     }

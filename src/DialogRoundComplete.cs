@@ -32,7 +32,6 @@ public class DialogRoundComplete : MonoBehaviour
             stars[i].SetActive(false);
         }
 
-        int winRate = LevelManager.THIS.winRate;
         // The extra-scene button appears only after a win with a positive rate and when the level
         // defines an extra scene.
         if(LevelManager.THIS.winRate > 0 && LevelManager.THIS.novelData.winExtraScene != null)

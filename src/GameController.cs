@@ -89,9 +89,7 @@ public class GameController : MonoBehaviour {
         // null.
         if (fStoryModel == null) fStoryModel = new FStoryModel();
         fStoryModel.naninovelScenario = script;
-        // The string cast selects the two-argument overload; without it the call would be
-        // ambiguous with the FStoryModel overload.
-        playScript(script, (string)null);
+        playScript(script, null);
     }
 
     public void playScript(string script, string gotoId = null) {
@@ -121,11 +119,11 @@ public class GameController : MonoBehaviour {
     }
 
     public void refreshSoundVolumes() {
-        IAudioManager a = Engine.GetService<IAudioManager>();
+        IAudioManager audioManager = Engine.GetService<IAudioManager>();
         // Game-side volumes follow the engine's settings: the master level scales both the effect
         // and music channels.
-        SoundBase.Instance.volume = a.MasterVolume * a.SfxVolume;        
-        MusicBase.Instance.volume = a.MasterVolume * a.BgmVolume;
+        SoundBase.Instance.volume = audioManager.MasterVolume * audioManager.SfxVolume;        
+        MusicBase.Instance.volume = audioManager.MasterVolume * audioManager.BgmVolume;
     }
 
     public float musicVolume {

@@ -21,8 +21,7 @@ public class NovelPreviewsController : MonoBehaviour
         // Start.
         if(items.Count == 0)
         {
-            NovelScenePreview[] comps = GetComponentsInChildren<NovelScenePreview>();
-            items = comps.ToList();
+            items = GetComponentsInChildren<NovelScenePreview>().ToList();
         }
         int passedPreviewsCount = 0;
         items.ForEach(novelScenePreview => {
@@ -71,8 +70,7 @@ public class NovelPreviewsController : MonoBehaviour
     {
         if (items.Count == 0)
         {
-            NovelScenePreview[] comps = GetComponentsInChildren<NovelScenePreview>();
-            items = comps.ToList();
+            items = GetComponentsInChildren<NovelScenePreview>().ToList();
         }
     }
 
